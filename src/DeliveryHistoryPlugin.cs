@@ -526,15 +526,6 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
                 return false;
             }
 
-            // Both components were already checked the same way in IsCompoundComponentAvailable,
-            // so this second check gives the same result. A missing secondary component gives null
-            // here, and null passes only when no splittable modifier is required.
-            if (!CheckRequiredModifiers(compoundItem.PrimaryComponent.Modifiers, splittableSimpleModifiers, splittableGroupModifiers) ||
-                !CheckRequiredModifiers(compoundItem.SecondaryComponent?.Modifiers, splittableSimpleModifiers, splittableGroupModifiers))
-            {
-                return false;
-            }
-
             return true;
         }
 
