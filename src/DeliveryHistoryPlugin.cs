@@ -42,7 +42,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
         // Будет заменена на стандартную иконку Айки, если параметр пуст, или был указан неверный.
         private const string icon = "M170.5,335.5l-135.3-.2c-6.3-.6-11.1-5.9-10.9-12.3V35.6c.2-6.3,5.3-11.4,11.6-11.6h228.4c6.1.2,11,4.9,11.6,10.9v92.7c2.8,13.9,22,13.4,24-.7-1.8-30.4,2.4-63.5,0-93.6-1.4-17.3-15.5-31.4-32.6-33.3L31.7.3C15.4,2.5,2.2,16.3.4,32.6v292.6c1.2,18.1,15.3,32.3,33.3,34h134.8c14.5-1.2,15.7-20.2,2-23.8Z\r\n\r\nM243.7,148.6c-4-5.7-10.2-4.9-16.4-5-5.8-32.5-31.5-59.6-64.5-64.6-1.7-4.8.5-9.1-2.6-13.9-5.9-9.1-20.6-5.8-22,4.9-.3,2.1.6,8-.8,9-32.9,5-58.8,32-64.5,64.6-4.7.3-9.1-.7-13.3,2-9.4,6.1-5.6,21,5.6,22h169.9c9.3-1,14.1-11.4,8.6-19.1ZM97.7,143.8c12.7-55.5,92.1-55.5,104.8,0h-104.8Z\r\n\r\nM157.9,227.6H63.9c-13.1,3.4-12.6,21.2.6,23.8h92.8c14.1-1.9,14.6-21,.7-23.8Z\r\n\r\nM63.9,275.6c-13.1,3.3-12.6,21.1.6,23.7h92.8c14.1-1.9,14.6-21,.7-23.8H63.9Z\r\n\r\nM287.3,221.6c-5.6,1.1-8.8,5.4-9.6,12.7-.6,5.3-.4,10.9-.2,16.3.2,4.8.4,9.7,0,14.2-1.2,1.5-3.2,3.4-5.3,5.3-5.9,5.6-12.6,11.8-12.1,18.7.2,3.3,2.1,6.2,5.6,8.6,2.2,1.5,4.1,2.1,5.9,2.1,3.4,0,6.1-2.2,8.4-4l.6-.5c3.5-2.8,15.9-14.2,18.6-17.8.1-.2.3-.3.4-.5.7-.8,1.6-1.9,1.9-3.6v-43.5s-.1-.5-.1-.5c-2-5.5-8-8.7-14-7.5Z\r\n\r\nM288.5,172.7c-51.4,0-93.3,41.8-93.3,93.3s41.8,93.3,93.3,93.3,93.3-41.8,93.3-93.3-41.8-93.3-93.3-93.3ZM288.5,336.3c-38.8,0-70.3-31.5-70.3-70.3s31.5-70.3,70.3-70.3,70.3,31.5,70.3,70.3-31.5,70.3-70.3,70.3Z";
 
-        private static readonly IOperationService PCO = PluginContext.Operations;
+        private static readonly IOperationService Operations = PluginContext.Operations;
 
         private static IDeliveryOrder _deliveryOrder;
         private static IEditSession _editSession;
@@ -69,7 +69,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
 
             cloudApiClient = new CloudApiClient();
 
-            (_, buttonRegistration) = PCO.AddButtonToDeliveryOrderEditScreen(UIResources.PluginButtonCaption, false, true, PluginButtonClick, icon);
+            (_, buttonRegistration) = Operations.AddButtonToDeliveryOrderEditScreen(UIResources.PluginButtonCaption, false, true, PluginButtonClick, icon);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
             // Cached in a static field for this click only, so the availability checks and the add
             // methods all look products up in the same snapshot; it is cleared at the end of the
             // method.
-            _activeProducts = PCO.GetActiveProducts();
+            _activeProducts = Operations.GetActiveProducts();
 
             // The availability and add delegates are only called later, from the window, and they
             // read the static fields. Those fields must be filled before the window opens and stay
@@ -206,7 +206,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
             // методы IEditSession для продолжения настройки заказанного товара, в данном контексте наиболее интересен метод
             // IEditSession.AddOrderModifierItem (decimal amount, IProduct modifier, IProductGroup modifierGroup, Stubs.IOrderItemStub parentStub, <пропуск>) позволяющий добавить модификаторы.
 
-            var product = PCO.GetActiveProducts().FirstOrDefault(p => p.Id == productModel.ProductId);
+            var product = Operations.GetActiveProducts().FirstOrDefault(p => p.Id == productModel.ProductId);
 
             // The product may have been deactivated after the window opened, because this lookup
             // reads the current menu and not the cached snapshot.
@@ -217,7 +217,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
             }
 
             // A null size means the item is added with no size.
-            var productSize = productModel.ProductSize == null ? null : PCO.GetProductSizeById(productModel.ProductSize.Id);
+            var productSize = productModel.ProductSize == null ? null : Operations.GetProductSizeById(productModel.ProductSize.Id);
 
             var orderProductItem = _editSession.AddOrderProductItem(productModel.Amount, product, _deliveryOrder, _guest, productSize);
 
@@ -226,7 +226,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
 
             // The available modifiers are read from the product on the current menu, so a past
             // modifier that is no longer allowed is skipped and logged.
-            AddModifiers(productModel.Modifiers, (PCO.GetSimpleModifiers(product, null), PCO.GetGroupModifiers(product, null)), orderProductItem);
+            AddModifiers(productModel.Modifiers, (Operations.GetSimpleModifiers(product, null), Operations.GetGroupModifiers(product, null)), orderProductItem);
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
             // Looked up in the cached snapshot, so it may be null if the combo product is gone.
             // Availability is checked first, when the list is built.
             var product = _activeProducts.FirstOrDefault(p => p.Template != null && p.Template.Id == compoundModel.CompoundTemplateId);
-            var productSize = compoundModel.ProductSize == null ? null : PCO.GetProductSizeById(compoundModel.ProductSize.Id);
+            var productSize = compoundModel.ProductSize == null ? null : Operations.GetProductSizeById(compoundModel.ProductSize.Id);
 
             ICompoundItemTemplate compoundItemTemplate;
 
@@ -294,7 +294,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
             // but the caller still shows the item as added.
             if (compoundModel.CompoundTemplateId.HasValue)
             {
-                compoundItemTemplate = PCO.GetCompoundItemTemplateById(compoundModel.CompoundTemplateId.Value);
+                compoundItemTemplate = Operations.GetCompoundItemTemplateById(compoundModel.CompoundTemplateId.Value);
             }
             else
             {
@@ -368,11 +368,11 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
 
             // TryGet returns null for a size that was removed, where the Get call used when adding
             // would fail.
-            if (productItem.Size != null && PCO.TryGetProductSizeById(productItem.Size.Id) == null)
+            if (productItem.Size != null && Operations.TryGetProductSizeById(productItem.Size.Id) == null)
                 return false;
 
-            var productSimpleModifiers = PCO.GetSimpleModifiers(product, null);
-            var productGroupModifiers = PCO.GetGroupModifiers(product, null);
+            var productSimpleModifiers = Operations.GetSimpleModifiers(product, null);
+            var productGroupModifiers = Operations.GetGroupModifiers(product, null);
 
             // The first check rejects past modifiers that are no longer allowed or are out of
             // range. The second rejects items that now lack a required modifier.
@@ -506,7 +506,7 @@ namespace Resto.Front.Api.DeliveryHistoryPlugin
 
             // The template of the menu's current product is used, which has the same id as the
             // past one.
-            var compoundTemplate = PCO.GetCompoundItemTemplateById(compoundProduct.Template.Id);
+            var compoundTemplate = Operations.GetCompoundItemTemplateById(compoundProduct.Template.Id);
             if (compoundTemplate == null)
                 return false;
 
